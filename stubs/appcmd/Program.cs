@@ -56,7 +56,6 @@ namespace AppcmdStub
         static readonly string STATEFILE = Path.Combine(INETSRV, "config", "applicationHost.config");
         static readonly string BACKUPDIR = Path.Combine(INETSRV, "backup");
         static readonly string TRACEDIR = Path.Combine(WINDIR, "system32", "LogFiles", "FailedReqLogFiles");
-        static readonly string[] OUTPUTSWITCHES = { "text", "xml", "in" };
 
         static Dictionary<string, string[]> s_verbs = new Dictionary<string, string[]>
         {
@@ -301,8 +300,7 @@ namespace AppcmdStub
             foreach (KeyValuePair<string, string> filter in switches)
             {
                 string value = record.Get(filter.Key);
-                if (value != null && !OUTPUTSWITCHES.Contains(filter.Key.ToLower()) &&
-                    !string.Equals(value, filter.Value, StringComparison.OrdinalIgnoreCase))
+                if (value != null && !string.Equals(value, filter.Value, StringComparison.OrdinalIgnoreCase))
                 {
                     return false;
                 }
@@ -353,9 +351,14 @@ namespace AppcmdStub
             return attributes.Where(a => a.Value.Length > 0);
         }
 
+        static string Value(Dictionary<string, string> switches, string key)
+        {
+            return switches.ContainsKey(key) ? switches[key] : "";
+        }
+
         static string Required(Dictionary<string, string> switches, string key)
         {
-            if (!switches.ContainsKey(key) || switches[key].Length == 0)
+            if (Value(switches, key).Length == 0)
             {
                 throw new Exception("Missing required attribute /" + key + ".");
             }
@@ -387,7 +390,7 @@ namespace AppcmdStub
 
         static void Add(string obj, XmlDocument state, List<Record> records, Dictionary<string, string> switches)
         {
-            string physicalPath = switches.ContainsKey("physicalPath") ? switches["physicalPath"] : "";
+            string physicalPath = Value(switches, "physicalPath");
             HashSet<XmlNode> before = new HashSet<XmlNode>(state.SelectNodes("//*").Cast<XmlNode>());
             XmlElement parent = state.DocumentElement;
             switch (obj)
@@ -407,13 +410,13 @@ namespace AppcmdStub
                     break;
                 case "module":
                     NewNode(parent, "module", "name", Unique(records, Required(switches, "name"), "MODULE"),
-                        "type", switches.ContainsKey("type") ? switches["type"] : "", "image", switches.ContainsKey("image") ? switches["image"] : "");
+                        "type", Value(switches, "type"), "image", Value(switches, "image"));
                     break;
                 case "site":
                     string id = switches.ContainsKey("id") ? switches["id"] :
                         (records.Select(r => int.Parse(r.Get("id"))).DefaultIfEmpty(0).Max() + 1).ToString();
                     parent = NewNode(parent, "site", "name", Unique(records, Required(switches, "name"), "SITE"),
-                        "id", id, "bindings", switches.ContainsKey("bindings") ? switches["bindings"] : "");
+                        "id", id, "bindings", Value(switches, "bindings"));
                     if (physicalPath.Length > 0)
                     {
                         NewNode(NewNode(parent, "app", "path", "/"), "vdir", "path", "/", "physicalPath", physicalPath);
@@ -423,7 +426,7 @@ namespace AppcmdStub
                     XmlElement site = Find(Records("site", state), Required(switches, "site.name"), "SITE").Node;
                     string path = Required(switches, "path");
                     Unique(records, site.GetAttribute("name") + path, "APP");
-                    parent = NewNode(site, "app", "path", path, "applicationPool", switches.ContainsKey("applicationPool") ? switches["applicationPool"] : "");
+                    parent = NewNode(site, "app", "path", path, "applicationPool", Value(switches, "applicationPool"));
                     if (physicalPath.Length > 0)
                     {
                         NewNode(parent, "vdir", "path", "/", "physicalPath", physicalPath);
