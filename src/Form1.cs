@@ -804,10 +804,14 @@ namespace AppcmdUI {
         }
 
         private void appcmdOutputToolStripMenuItem_Click(object sender, EventArgs e) {
+            // Mono's FontDialog disposes the font it held once another is picked; text already drawn keeps this copy.
+            outputFont.Font = (Font)outputFont.Font.Clone();
             outputFont.ShowDialog();
         }
 
         private void commandToolStripMenuItem_Click(object sender, EventArgs e) {
+            // Mono's FontDialog disposes the font it held once another is picked; text already drawn keeps this copy.
+            commandFont.Font = (Font)commandFont.Font.Clone();
             commandFont.ShowDialog();
         }
 
