@@ -115,6 +115,7 @@ namespace AppcmdUI
             string capturedOutput = standardOutput.ReadToEnd();
             process.WaitForExit();
             standardOutput.Close();
+            process.Dispose();
 
             return (capturedOutput);
         }
@@ -122,17 +123,8 @@ namespace AppcmdUI
         public static void BuildCommandList()
         {
             XmlDocument doc = new XmlDocument();
-            string currDir = Environment.CommandLine;
-            // The catalogue is expected beside the executable: the command line is cut at its last
-            // backslash, so a backslash inside an argument would move this folder.
-            currDir = currDir.Substring(0, currDir.LastIndexOf("\\"));
-            // A quoted executable path leaves a leading quote to drop, e.g.
-            // "\"C:\\App\\AppcmdUI.exe\"" becomes "C:\\App".
-            if (currDir.StartsWith("\"") && currDir.Length > 2)
-            {
-                currDir = currDir.Substring(1);
-            }
-            currDir = currDir + "\\AppcmdUI.xml";
+            // The catalogue is expected beside the executable, in the application's base folder.
+            string currDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AppcmdUI.xml");
             doc.Load(currDir);
 
             XmlNodeList nodes = null;
@@ -213,14 +205,16 @@ namespace AppcmdUI
         public static int IndexOfAppcmdPipe(string command)
         { 
             bool foundQuotes = false;
+            char quote = '\0';
             // Need to iterate backwards in case old command pipes to new appcmd result instead
             for (int i = command.Length -1; i >=0; i--)
             {
-                if (command[i] == '\'' || command[i] == '\"')
+                if ((command[i] == '\'' || command[i] == '\"') && (!foundQuotes || command[i] == quote))
                 {
-                    // Single and double quotes toggle the same flag, so one kind of quote inside
-                    // the other closes it early.
+                    // Only the kind of quote that opened a string closes it, so the other kind
+                    // inside it is plain text.
                     foundQuotes = !foundQuotes;
+                    quote = command[i];
                 }
                 else if (!foundQuotes)
                 {

@@ -49,7 +49,7 @@ namespace AppcmdUI
             // A missing "type" throws here, so every node merged into an attribute, not just the
             // first, must declare a type. An unrecognised type keeps the previous value, or the
             // enum default on first use.
-            string attributeType = childNode.Attributes.GetNamedItem("type").Value.ToUpper();
+            string attributeType = childNode.Attributes.GetNamedItem("type").Value.ToUpperInvariant();
 
             if (attributeType == "BOOL")
             {
@@ -136,7 +136,7 @@ namespace AppcmdUI
             {
                 // Matched case-insensitively. An unknown validation type leaves the earlier value,
                 // or the enum default, in place.
-                string validationType = childNode.Attributes.GetNamedItem("validationType").Value.ToUpper();
+                string validationType = childNode.Attributes.GetNamedItem("validationType").Value.ToUpperInvariant();
 
                 if (validationType == "APPLICATIONPOOLNAME")
                 {

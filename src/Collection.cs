@@ -72,7 +72,7 @@ namespace AppcmdUI
             {
                 // Children follow the same merge rules as a section: one entry per key, and
                 // repeated keys merge into it.
-                string collectionPropertyName = collectionProperty.Name.ToUpper();
+                string collectionPropertyName = collectionProperty.Name.ToUpperInvariant();
                 switch (collectionPropertyName)
                 {
                     case "ATTRIBUTE":

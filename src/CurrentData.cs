@@ -235,6 +235,11 @@ namespace AppcmdUI
                 if (topType == ClassType.Section)
                 {
                     section = (SectionSchema)topObject;
+                    // A section with no collection has nothing at this depth to complete.
+                    if (section.Collections.Count == 0)
+                    {
+                        return elements;
+                    }
                     // Picks the last collection the dictionary yields. When there are several,
                     // which one that is follows dictionary order.
                     foreach (Collection collection1 in section.Collections.Values)
@@ -533,7 +538,7 @@ namespace AppcmdUI
 
         /// <summary>
         /// Splits on the delimiter except inside quotes. Quote characters stay in the parts, and
-        /// single and double quotes toggle the same flag, so "a'b\"c" counts as one string.
+        /// only the kind of quote that opened a string closes it, so "a'b" counts as one string.
         /// Repeated delimiters produce no empty part between them, and a trailing delimiter leaves
         /// a final empty part.
         /// </summary>
@@ -542,12 +547,14 @@ namespace AppcmdUI
             List<string> parts = new List<string>();
             int nextPartIndex = -1;
             bool insideString = false;
+            char quote = '\0';
             prefix = prefix.TrimStart();
             for (int i = 0; i < prefix.Length; i++)
             {
-                if (prefix[i] == '\'' || prefix[i] == '"')
+                if ((prefix[i] == '\'' || prefix[i] == '"') && (!insideString || prefix[i] == quote))
                 {
                     insideString = !insideString;
+                    quote = prefix[i];
                     continue;
                 }
                 if (prefix[i] == delimiter && !insideString)

@@ -86,7 +86,7 @@ namespace AppcmdUI
             {
                 // Child names are matched case-insensitively; text, comment and unknown nodes fall
                 // through and are ignored.
-                string upperCaseNodeName = childNode.Name.ToUpper();
+                string upperCaseNodeName = childNode.Name.ToUpperInvariant();
                 if (upperCaseNodeName == "ATTRIBUTE")
                 {
                     string name = childNode.Attributes.GetNamedItem("name").Value;

@@ -528,7 +528,7 @@ namespace AppcmdUI {
                                 // prefix.
                                 List<string> AttributeNames = CurrentData.GetSchemaElementsWithPrefixAndDefaultDepth(sectionName, rsec == "/" ? "" : rsec, sectionNameDepth);
                                 foreach (string attr in AttributeNames)
-                                    if (s.IndexOf("/" + attr) == -1)
+                                    if (s.IndexOf(attr + ":") == -1)
                                         col.Add(commandBeforePipe + s + attr);
                             } else
                                 if (words[numWords - 1].IndexOf(":") != -1) {
@@ -685,7 +685,7 @@ namespace AppcmdUI {
                                     foreach (string param in Appcmd.Parameters) {
                                         string lowercase = param.ToLower();
                                         if (!param.StartsWith("-?")
-                                           || (!col.Contains(s + "/?") && !col.Contains(s + "-?"))) {
+                                           || (!col.Contains(commandBeforePipe + s + "/?") && !col.Contains(commandBeforePipe + s + "-?"))) {
                                             // The check on commandBeforePipe tells piped and
                                             // unpiped commands apart.
                                             if (commandBeforePipe.IndexOf("|") != -1 || lowercase.IndexOf("-in") == -1) {

@@ -28,7 +28,7 @@ namespace AppcmdUI
             foreach (XmlNode methodProperty in methodNode.ChildNodes)
             {
                 // Child tags are matched without regard to case, and any other tags are skipped.
-                string methodPropertyName = methodProperty.Name.ToUpper();
+                string methodPropertyName = methodProperty.Name.ToUpperInvariant();
                 switch (methodPropertyName)
                 {
                     case "INPUTELEMENT":

@@ -37,7 +37,7 @@ namespace AppcmdUI
             foreach (XmlNode sectionProperty in sectionProperties)
             {
                 // The tag match ignores case; unknown child tags are ignored.
-                string sectionPropertyName = sectionProperty.Name.ToUpper();
+                string sectionPropertyName = sectionProperty.Name.ToUpperInvariant();
                 switch (sectionPropertyName)
                 {
                     case "ATTRIBUTE":

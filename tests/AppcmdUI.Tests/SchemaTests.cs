@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -55,6 +56,30 @@ namespace AppcmdUI.Tests
                 Assert.Contains("appcmd list site -text:serverAutoStart", offered);
                 Assert.Contains("appcmd list site -text:bindings", offered);
                 Assert.DoesNotContain("appcmd list site -text:physicalPath", offered);
+
+                Assert.Empty(CurrentData.GetSchemaElementsWithPrefixAndDefaultDepth("directoryBrowse", "", 1));
+            }
+        }
+
+        [Fact]
+        public void ConfigPathsCompleteUnderATurkishCulture()
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("tr-TR");
+            try
+            {
+                CurrentData.ReparseConfigSchema();
+                using (Form1 form = Window.Open())
+                {
+                    Assert.Contains("appcmd set config /section:defaultDocument /enabled", Window.Type(form, "appcmd set config /section:defaultDocument "));
+                    Assert.Equal(new[] { "[@start", "[@end", "[value='" }.Select(f => "appcmd set config /section:defaultDocument /files." + f),
+                        Window.Type(form, "appcmd set config /section:defaultDocument /files."));
+                }
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+                CurrentData.ReparseConfigSchema();
             }
         }
 
