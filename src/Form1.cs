@@ -12,16 +12,16 @@ namespace AppcmdUI {
         private SplitContainer splitContainer3;
         private Button button1;
         private MenuStrip menuStrip1;
-        private ToolStripMenuItem fontsToolStripMenuItem;
+        private ToolStripMenuItem configureToolStripMenuItem;
         private FontDialog commandFont;
         private FontDialog outputFont;
         private TextBox textBox1;
-        private ToolStripMenuItem helpToolStripMenuItem1;
+        private ToolStripMenuItem helpToolStripMenuItem;
         private ToolStripMenuItem aboutAppcmdToolStripMenuItem;
         private ToolStripMenuItem aboutAppcmdUIToolStripMenuItem;
-        private ToolStripMenuItem configureToolStripMenuItem;
+        private ToolStripMenuItem fileToolStripMenuItem;
         private ToolStripMenuItem exitToolStripMenuItem;
-        private ToolStripMenuItem toolStripMenuItem2;
+        private ToolStripMenuItem fontsToolStripMenuItem;
         private ToolStripMenuItem commandToolStripMenuItem;
         private ToolStripMenuItem appcmdOutputToolStripMenuItem;
         private ToolStripSeparator toolStripSeparator1;
@@ -47,18 +47,18 @@ namespace AppcmdUI {
             this.textBox1 = new TextBox();
             this.button1 = new Button();
             this.menuStrip1 = new MenuStrip();
-            this.configureToolStripMenuItem = new ToolStripMenuItem();
+            this.fileToolStripMenuItem = new ToolStripMenuItem();
             this.forceUpdateToolStripMenuItem = new ToolStripMenuItem();
             this.toolStripSeparator2 = new ToolStripSeparator();
             this.exitToolStripMenuItem = new ToolStripMenuItem();
-            this.fontsToolStripMenuItem = new ToolStripMenuItem();
+            this.configureToolStripMenuItem = new ToolStripMenuItem();
             this.verbobjectToolStripMenuItem = new ToolStripMenuItem();
-            this.toolStripMenuItem2 = new ToolStripMenuItem();
+            this.fontsToolStripMenuItem = new ToolStripMenuItem();
             this.commandToolStripMenuItem = new ToolStripMenuItem();
             this.appcmdOutputToolStripMenuItem = new ToolStripMenuItem();
             this.toolStripSeparator1 = new ToolStripSeparator();
             this.backgroundColorToolStripMenuItem = new ToolStripMenuItem();
-            this.helpToolStripMenuItem1 = new ToolStripMenuItem();
+            this.helpToolStripMenuItem = new ToolStripMenuItem();
             this.aboutAppcmdToolStripMenuItem = new ToolStripMenuItem();
             this.aboutAppcmdUIToolStripMenuItem = new ToolStripMenuItem();
             this.commandFont = new FontDialog();
@@ -115,24 +115,24 @@ namespace AppcmdUI {
             // menuStrip1
             // 
             this.menuStrip1.Items.AddRange(new ToolStripItem[] {
+                this.fileToolStripMenuItem,
                 this.configureToolStripMenuItem,
-                this.fontsToolStripMenuItem,
-                this.helpToolStripMenuItem1});
+                this.helpToolStripMenuItem});
             this.menuStrip1.Location = new Point(0, 0);
             this.menuStrip1.Name = "menuStrip1";
             this.menuStrip1.Size = new Size(919, 24);
             this.menuStrip1.TabIndex = 3;
             this.menuStrip1.Text = "menuStrip1";
             // 
-            // configureToolStripMenuItem
+            // fileToolStripMenuItem
             // 
-            this.configureToolStripMenuItem.DropDownItems.AddRange(new ToolStripItem[] {
+            this.fileToolStripMenuItem.DropDownItems.AddRange(new ToolStripItem[] {
                 this.forceUpdateToolStripMenuItem,
                 this.toolStripSeparator2,
                 this.exitToolStripMenuItem});
-            this.configureToolStripMenuItem.Name = "configureToolStripMenuItem";
-            this.configureToolStripMenuItem.Size = new Size(37, 20);
-            this.configureToolStripMenuItem.Text = "File";
+            this.fileToolStripMenuItem.Name = "fileToolStripMenuItem";
+            this.fileToolStripMenuItem.Size = new Size(37, 20);
+            this.fileToolStripMenuItem.Text = "File";
             // 
             // forceUpdateToolStripMenuItem
             // 
@@ -153,16 +153,16 @@ namespace AppcmdUI {
             this.exitToolStripMenuItem.Text = "Exit";
             this.exitToolStripMenuItem.Click += new EventHandler(this.exitToolStripMenuItem_Click);
             // 
-            // fontsToolStripMenuItem
+            // configureToolStripMenuItem
             // 
-            this.fontsToolStripMenuItem.DropDownItems.AddRange(new ToolStripItem[] {
+            this.configureToolStripMenuItem.DropDownItems.AddRange(new ToolStripItem[] {
                 this.verbobjectToolStripMenuItem,
-                this.toolStripMenuItem2,
+                this.fontsToolStripMenuItem,
                 this.toolStripSeparator1,
                 this.backgroundColorToolStripMenuItem});
-            this.fontsToolStripMenuItem.Name = "fontsToolStripMenuItem";
-            this.fontsToolStripMenuItem.Size = new Size(72, 20);
-            this.fontsToolStripMenuItem.Text = "Configure";
+            this.configureToolStripMenuItem.Name = "configureToolStripMenuItem";
+            this.configureToolStripMenuItem.Size = new Size(72, 20);
+            this.configureToolStripMenuItem.Text = "Configure";
             // 
             // verbobjectToolStripMenuItem
             // 
@@ -171,14 +171,14 @@ namespace AppcmdUI {
             this.verbobjectToolStripMenuItem.Size = new Size(170, 22);
             this.verbobjectToolStripMenuItem.Text = "<verb> <object>";
             // 
-            // toolStripMenuItem2
+            // fontsToolStripMenuItem
             // 
-            this.toolStripMenuItem2.DropDownItems.AddRange(new ToolStripItem[] {
+            this.fontsToolStripMenuItem.DropDownItems.AddRange(new ToolStripItem[] {
                 this.commandToolStripMenuItem,
                 this.appcmdOutputToolStripMenuItem});
-            this.toolStripMenuItem2.Name = "toolStripMenuItem2";
-            this.toolStripMenuItem2.Size = new Size(170, 22);
-            this.toolStripMenuItem2.Text = "Fonts";
+            this.fontsToolStripMenuItem.Name = "fontsToolStripMenuItem";
+            this.fontsToolStripMenuItem.Size = new Size(170, 22);
+            this.fontsToolStripMenuItem.Text = "Fonts";
             // 
             // commandToolStripMenuItem
             // 
@@ -206,14 +206,14 @@ namespace AppcmdUI {
             this.backgroundColorToolStripMenuItem.Text = "Background Color";
             this.backgroundColorToolStripMenuItem.Click += new EventHandler(this.backgroundColorToolStripMenuItem_Click);
             // 
-            // helpToolStripMenuItem1
+            // helpToolStripMenuItem
             // 
-            this.helpToolStripMenuItem1.DropDownItems.AddRange(new ToolStripItem[] {
+            this.helpToolStripMenuItem.DropDownItems.AddRange(new ToolStripItem[] {
                 this.aboutAppcmdToolStripMenuItem,
                 this.aboutAppcmdUIToolStripMenuItem});
-            this.helpToolStripMenuItem1.Name = "helpToolStripMenuItem1";
-            this.helpToolStripMenuItem1.Size = new Size(44, 20);
-            this.helpToolStripMenuItem1.Text = "Help";
+            this.helpToolStripMenuItem.Name = "helpToolStripMenuItem";
+            this.helpToolStripMenuItem.Size = new Size(44, 20);
+            this.helpToolStripMenuItem.Text = "Help";
             // 
             // aboutAppcmdToolStripMenuItem
             // 
