@@ -124,8 +124,8 @@ namespace AppcmdUI
         {
             XmlDocument doc = new XmlDocument();
             // The catalogue is expected beside the executable, in the application's base folder.
-            string currDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AppcmdUI.xml");
-            doc.Load(currDir);
+            string catalogPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AppcmdUI.xml");
+            doc.Load(catalogPath);
 
             XmlNodeList nodes = null;
             XmlNodeList appcmdUINodes = doc.GetElementsByTagName("AppcmdUI");
