@@ -242,9 +242,9 @@ namespace AppcmdUI
                     }
                     // Picks the last collection the dictionary yields. When there are several,
                     // which one that is follows dictionary order.
-                    foreach (Collection collection1 in section.Collections.Values)
+                    foreach (Collection collection in section.Collections.Values)
                     {
-                        topObject = collection1;
+                        topObject = collection;
                     }
                 }
                 else if (topType == ClassType.Collection)
@@ -328,9 +328,9 @@ namespace AppcmdUI
                     // elements can take no further path, so nothing is offered.
                     if (i == leadingChars.Count - 2)
                     {
-                        Collection topCollectionTemp = (Collection)topObject;
+                        topCollection = (Collection)topObject;
                         if ((processedSoFar.StartsWith("/+") || processedSoFar.StartsWith("/-")) &&
-                            topCollectionTemp.Collections.Count == 0 && topCollectionTemp.Elements.Count == 0)
+                            topCollection.Collections.Count == 0 && topCollection.Elements.Count == 0)
                         {
                             return elements;
                         }
@@ -456,7 +456,7 @@ namespace AppcmdUI
                     {
                         elementsList.Add("/" + attribute.Name);
                     }
-                    foreach (Collection collection1 in collection.Collections.Values)
+                    foreach (Collection childCollection in collection.Collections.Values)
                     {
                         elementsList.Add("/[@start");
                         elementsList.Add("/+[@start");
@@ -464,7 +464,7 @@ namespace AppcmdUI
                         elementsList.Add("/[@end");
                         elementsList.Add("/+[@end");
                         elementsList.Add("/-[@end");
-                        foreach (Attribute attribute in collection1.Attributes.Values)
+                        foreach (Attribute attribute in childCollection.Attributes.Values)
                         {
                             elementsList.Add("/[" + attribute.Name + "='");
                             elementsList.Add("/+[" + attribute.Name + "='");
@@ -516,13 +516,13 @@ namespace AppcmdUI
                             }
                         }
                     }
-                    foreach (Collection collection1 in collection.Collections.Values)
+                    foreach (Collection childCollection in collection.Collections.Values)
                     {
                         if (prefix.EndsWith("]."))
                         {
                             elementsList.Add(prefix + "[@start");
                             elementsList.Add(prefix + "[@end");
-                            foreach (Attribute attribute in collection1.Attributes.Values)
+                            foreach (Attribute attribute in childCollection.Attributes.Values)
                             {
                                 elementsList.Add(prefix + "[" + attribute.Name);
                             }
