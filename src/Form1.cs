@@ -704,22 +704,22 @@ namespace AppcmdUI {
 
         /// <summary>
         /// Each piped part must start with appcmd, or nothing more runs and the usage message is
-        /// shown. errors carries the output from one part into the next call, which is how piping
+        /// shown. output carries what one part prints into the next call, which is how piping
         /// works here.
         /// </summary>
         private void button1_Click(object sender, EventArgs e) {
             string text = textBox1.Text;
             List<string> pipes = CurrentData.SplitButPreserveStrings(text, '|');
-            string errors = "";
+            string output = "";
             text = "";
             for (int i = 0; i < pipes.Count; i++) {
                 string command = pipes[i].Trim();
                 if (!command.StartsWith("appcmd", StringComparison.CurrentCultureIgnoreCase)) {
                     text = textBox1.Text;
-                    errors = "AppcmdUI can only be used to execute appcmd commands.\r\n";
-                    errors += "Examples:\r\n";
-                    errors += "appcmd list app\r\n";
-                    errors += "appcmd list app -xml | appcmd list apppool -in";
+                    output = "AppcmdUI can only be used to execute appcmd commands.\r\n";
+                    output += "Examples:\r\n";
+                    output += "appcmd list app\r\n";
+                    output += "appcmd list app -xml | appcmd list apppool -in";
                     break;
                 }
                 Appcmd.CommandCount++;
@@ -737,7 +737,7 @@ namespace AppcmdUI {
                     for (int j = 3; j < count; j++)
                         command += " " + words[j];
                 }
-                errors = Appcmd.RunCommandAndCaptureOutput(command, errors);
+                output = Appcmd.RunCommandAndCaptureOutput(command, output);
                 if (count > 2) {
                     string obj = words[2].ToLower();
                     string verb = words[1].ToLower();
@@ -768,21 +768,21 @@ namespace AppcmdUI {
                 if (i < pipes.Count - 1)
                     text += " | ";
             }
-            errors = errors.Replace("\r\r", "\r");
+            output = output.Replace("\r\r", "\r");
             richTextBox2.SelectionFont = commandFont.Font;
             richTextBox2.SelectionColor = commandFont.Color;
             richTextBox2.AppendText(text + "\r\n\r\n");
             // Output is added to the box in pieces of 20000 characters. For 45000 characters that
             // is two pieces, and the last 5000 are appended below.
-            for (int i = errors.Length; i > 20000; i -= 20000) {
+            for (int i = output.Length; i > 20000; i -= 20000) {
                 richTextBox2.SelectionFont = outputFont.Font;
                 richTextBox2.SelectionColor = outputFont.Color;
-                richTextBox2.AppendText(errors.Substring(0, 20000));
-                errors = errors.Substring(20000);
+                richTextBox2.AppendText(output.Substring(0, 20000));
+                output = output.Substring(20000);
             }
             richTextBox2.SelectionFont = outputFont.Font;
             richTextBox2.SelectionColor = outputFont.Color;
-            richTextBox2.AppendText(errors + "\r\n\r\n");
+            richTextBox2.AppendText(output + "\r\n\r\n");
             richTextBox2.ScrollToCaret();
             // Focus goes to the output box first so that ScrollToCaret takes effect, then back to
             // the command box with the text selected for the next command.
